@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The engine stand-in is one static world, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Plays the player's input on a freshly loaded scene, as the start does.
+public static class Play
+{
+    public static GameScene Scene(params string[] commands)
+    {
+        var scene = GameScene.Load();
+        foreach (var command in commands) scene.Do(command);
+        return scene;
+    }
+
+    // What the game prints while the commands run.
+    public static string Output(GameScene scene, params string[] commands)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            foreach (var command in commands) scene.Do(command);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+}
