@@ -1,10 +1,9 @@
 // Stand-in for TextMeshPro (TMPro): a text component holds its text; drawing it is the renderer's.
 using UnityEngine;
 
-namespace TMPro
+namespace TMPro;
+
+public class TMP_Text : Behaviour
 {
-    public class TMP_Text : Behaviour
-    {
-        public string text;
-    }
+    public string text;
 }

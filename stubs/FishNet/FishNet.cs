@@ -21,7 +21,7 @@ namespace FishNet.Connection
 
 namespace FishNet.Managing.Logging
 {
-    public enum LoggingType { Off, Error, Warning, Common }
+    public enum LoggingType { Common }
 }
 
 namespace FishNet.Object.Synchronizing

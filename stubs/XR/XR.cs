@@ -2,33 +2,32 @@
 // and the eye nodes hold no device. The device only records the cameras it must not drive.
 using System.Collections.Generic;
 
-namespace UnityEngine.XR
+namespace UnityEngine.XR;
+
+public enum XRNode { LeftEye, RightEye }
+
+public static class XRSettings
 {
-    public enum XRNode { LeftEye, RightEye }
+    public static bool enabled => false;
+}
 
-    public static class XRSettings
+public struct InputDevice
+{
+    public bool isValid => false;
+}
+
+public static class InputDevices
+{
+    public static InputDevice GetDeviceAtXRNode(XRNode node) => default;
+}
+
+public static class XRDevice
+{
+    public static readonly HashSet<Camera> untrackedCameras = new();
+
+    public static void DisableAutoXRCameraTracking(Camera camera, bool disabled)
     {
-        public static bool enabled => false;
-    }
-
-    public struct InputDevice
-    {
-        public bool isValid => false;
-    }
-
-    public static class InputDevices
-    {
-        public static InputDevice GetDeviceAtXRNode(XRNode node) => default;
-    }
-
-    public static class XRDevice
-    {
-        public static readonly HashSet<Camera> untrackedCameras = new();
-
-        public static void DisableAutoXRCameraTracking(Camera camera, bool disabled)
-        {
-            if (disabled) untrackedCameras.Add(camera);
-            else untrackedCameras.Remove(camera);
-        }
+        if (disabled) untrackedCameras.Add(camera);
+        else untrackedCameras.Remove(camera);
     }
 }
