@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in is one static world, so the tests run one at a time.
@@ -31,4 +32,7 @@ public static class Play
         }
         return output.ToString();
     }
+
+    public static void Near(Vector3 expected, Vector3 actual) =>
+        Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, got {actual}");
 }
