@@ -42,8 +42,7 @@ namespace _PROJECT.Components.Mole
         {
             if (!IsServer) return;
 
-            // Guards against a second start while a round runs; nothing in this class sets it back
-            // to false, so only one round per spawn.
+            // Guards against a second start while a round runs.
             if (_gameStarted) return;
             _gameStarted = true;
 
@@ -114,6 +113,7 @@ namespace _PROJECT.Components.Mole
         
         public void GameOver()
         {
+            _gameStarted = false;
             SetTimerRPC(0);
         }
         
