@@ -17,14 +17,16 @@ public static class Play
     }
 
     // What the game prints while the commands run.
-    public static string Output(GameScene scene, params string[] commands)
+    public static string Output(GameScene scene, params string[] commands) => Output(() => Array.ForEach(commands, scene.Do));
+
+    public static string Output(Action action)
     {
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
         try
         {
-            foreach (var command in commands) scene.Do(command);
+            action();
         }
         finally
         {

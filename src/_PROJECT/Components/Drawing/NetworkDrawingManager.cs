@@ -37,6 +37,8 @@ namespace _PROJECT.Components.Drawing
         {
             base.OnStartClient();
             _textureDrawing = GetComponent<TextureDrawing>();
+            // A client that joins late asks for the canvas as painted so far.
+            RequestCurrentTextureRPC();
         }
         
         // Client RPC
@@ -45,8 +47,7 @@ namespace _PROJECT.Components.Drawing
         {
             if (_textureDrawing == null) return;
             
-            // Sends the serialized initial texture, not the strokes painted since.
-            SendCurrentTextureRPC(conn, _textureDrawing.initialDrawingTexture);
+            SendCurrentTextureRPC(conn, _textureDrawing.CurrentTexture);
         }
         
         // Server RPC

@@ -39,6 +39,8 @@ namespace _PROJECT.Components.Drawing
             _meshRenderer.material.mainTexture = _tempTexture;
         }
 
+        public Texture2D CurrentTexture => _tempTexture;
+
         public void SetTempTexture(Texture2D texture)
         {
             _tempTexture = texture;
