@@ -184,14 +184,14 @@ public class GameScene
         return portal;
     }
 
-    // A portal's trigger box and its two sides: the one looked through and the one arrived at.
+    // A portal's trigger box and its two sides: the visible one faces the player coming from -z.
     private static GameObject PortalFrame(string name, float x, float z, out Transform visible, out Transform invisible)
     {
         var node = Node(name, null, x, 1, z);
         Box(node, 1.5f, 2.5f, 0.5f).isTrigger = true;
         visible = Node(name + "-visible", node, 0, 0, 0).transform;
         invisible = Node(name + "-invisible", node, 0, 0, 0).transform;
-        invisible.localRotation = Quaternion.Euler(0, 180, 0);
+        visible.localRotation = Quaternion.Euler(0, 180, 0);
         return node;
     }
 

@@ -231,7 +231,7 @@ public class Portal : MonoBehaviour
 	private void OnTriggerExit(Collider other)
 	{
         if (!_canRender) return;
-        if (!_shouldTeleport || IsInvoking(nameof(AllowTeleport))) return;
+        if (_shouldTeleport || IsInvoking(nameof(AllowTeleport))) return;
 		if (!other.CompareTag("Player")) return;
 
 		Debug.Log($"{transform.name} player exited");

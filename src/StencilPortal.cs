@@ -66,7 +66,7 @@ public class StencilPortal : MonoBehaviour
     
 	private void OnTriggerExit(Collider other)
 	{
-		if (!_shouldTeleport || IsInvoking(nameof(AllowTeleport))) return;
+		if (_shouldTeleport || IsInvoking(nameof(AllowTeleport))) return;
 		if (!other.CompareTag("Player")) return;
 
 		Debug.Log($"{transform.name} player exited");
