@@ -60,6 +60,7 @@ namespace _PROJECT.Multiplayer
             }
 
             _manager.BaseSelectExit(ixrInteractor, ixrInteractable);
+            SelectExitBroadcastRPC(nInteractor, nInteractable);
         }
 
         [ObserversRpc]
