@@ -9,6 +9,7 @@ public class PlayerText : MonoBehaviour
     {
         foreach (GameObject gameObject in GameObject.FindGameObjectsWithTag("MainCamera"))
         {
+            lookCamera = gameObject.transform;
         }
     }
 
