@@ -105,10 +105,11 @@ public static class Physics
             body.transform.position += body.velocity * Engine.Step;
         }
         var boxes = Engine.Live<BoxCollider>().Where(box => box.enabled).OrderBy(box => box.GetInstanceID()).ToList();
+        var bounds = boxes.Select(box => box.bounds).ToList();
         var touching = new HashSet<(BoxCollider, BoxCollider)>();
         for (var i = 0; i < boxes.Count; i++)
             for (var j = i + 1; j < boxes.Count; j++)
-                if ((boxes[i].isTrigger || boxes[j].isTrigger) && boxes[i].bounds.Intersects(boxes[j].bounds))
+                if ((boxes[i].isTrigger || boxes[j].isTrigger) && bounds[i].Intersects(bounds[j]))
                     touching.Add((boxes[i], boxes[j]));
         foreach (var (a, b) in touching.Except(_touching))
         {
