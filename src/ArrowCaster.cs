@@ -35,6 +35,7 @@ public class ArrowCaster : NetworkBehaviour
         if (!_launched) return;
         if (Time.time - _lifeTime > _maxLifeTime)
         {
+            _launched = false;
             Despawn(DespawnType.Pool);
         }
     }
@@ -67,6 +68,7 @@ public class ArrowCaster : NetworkBehaviour
     {
         _lifeTime = Time.time;
         _launched = true;
+        lastPosition = Vector3.zero;
         // Ownership is dropped and the arrow unparented before physics is enabled, so the server
         // alone moves it and it flies free of whatever held it.
         RemoveOwnership();
@@ -97,8 +99,8 @@ public class ArrowCaster : NetworkBehaviour
 
     private void SetDirection()
     {
-        // Aligns only while moving along world +z faster than 0.5.
-        if (_rigidbody.velocity.z > 0.5f)
+        // Aligns only while moving faster than 0.5.
+        if (_rigidbody.velocity.magnitude > 0.5f)
         {
             transform.forward = _rigidbody.velocity;
         }

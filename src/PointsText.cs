@@ -12,7 +12,7 @@ public class PointsText : NetworkBehaviour
     public TMP_Text text;
     [SyncVar] public float upSpeed = 2f;
 
-    private void Start()
+    public override void OnStartServer()
     {
         if (!IsServer) return;
         // Only the server sets the expiry time, and only the server moves or despawns the popup.
