@@ -104,6 +104,7 @@ public class Portal : MonoBehaviour
 		if (!_shouldRender)
 		{
 			Debug.Log($"Enabling render for {transform.name}");
+			Destroy(viewThroughRenderer.material);
 			viewThroughRenderer.material = _viewThroughMaterial;
 			
 			portalLCamera.enabled = true;

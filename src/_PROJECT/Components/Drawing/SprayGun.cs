@@ -68,10 +68,11 @@ namespace _PROJECT.Components.Drawing
         private void Update()
         {
             // Covers release of the grab while spraying, which may not raise OnDeactivated, so
-            // particles are stopped here.
+            // particles are stopped and the trigger turned back here.
             if (!isSelected || !_isSpraying)
             { 
                 if (!sprayPart.isPlaying) return;
+                if (_isSpraying) trigger.transform.Rotate(0f, 0f, 8.5f);
                 sprayPart.Stop(true, ParticleSystemStopBehavior.StopEmitting);
                 _isSpraying = false;
                 return;
