@@ -43,6 +43,7 @@ namespace _PROJECT.Components.Drawing
 
         public void SetTempTexture(Texture2D texture)
         {
+            Destroy(_tempTexture);
             _tempTexture = texture;
             _meshRenderer.material.mainTexture = _tempTexture;
         }
