@@ -63,14 +63,12 @@ namespace _PROJECT.Multiplayer
         
         private static FishNet.Object.NetworkObject GetNetworkObject(IXRInteractable interactable)
         {
-            var interactableTransform = interactable.transform;
-            return interactableTransform.GetComponent<FishNet.Object.NetworkObject>();
+            return interactable.transform.GetComponent<FishNet.Object.NetworkObject>();
         }
 
         private static FishNet.Object.NetworkObject GetNetworkObject(IXRInteractor interactor)
         {
-            var interactorTransform = interactor.transform;
-            return interactorTransform.GetComponent<FishNet.Object.NetworkObject>();
+            return interactor.transform.GetComponent<FishNet.Object.NetworkObject>();
         }
 
         public void BaseSelectEnter(IXRSelectInteractor iInteractor, IXRSelectInteractable iInteractable)
