@@ -167,8 +167,8 @@ public class Portal : MonoBehaviour
             return _mainCamera.transform.position;
         }
 
-        var e = InputDevices.GetDeviceAtXRNode(eye);
-        if (!e.isValid)
+        var eyeDevice = InputDevices.GetDeviceAtXRNode(eye);
+        if (!eyeDevice.isValid)
         {
             // Returns zero when no valid device sits at that eye.
             return Vector3.zero;
