@@ -15,7 +15,7 @@ public class ArrowCaster : NetworkBehaviour
     [SerializeField] private Transform tip;
 
     private Vector3 lastPosition = Vector3.zero;
-    private float _lifeTime;
+    private float _launchTime;
     private bool _launched;
     private readonly float _maxLifeTime = 30.0f;
     private Rigidbody _rigidbody;
@@ -33,7 +33,7 @@ public class ArrowCaster : NetworkBehaviour
     {
         if (!IsServer) return;
         if (!_launched) return;
-        if (Time.time - _lifeTime > _maxLifeTime)
+        if (Time.time - _launchTime > _maxLifeTime)
         {
             _launched = false;
             Despawn(DespawnType.Pool);
@@ -66,7 +66,7 @@ public class ArrowCaster : NetworkBehaviour
 
     private void LaunchArrow(Vector3 force)
     {
-        _lifeTime = Time.time;
+        _launchTime = Time.time;
         _launched = true;
         lastPosition = Vector3.zero;
         // Ownership is dropped and the arrow unparented before physics is enabled, so the server
