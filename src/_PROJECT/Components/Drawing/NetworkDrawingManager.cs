@@ -23,13 +23,13 @@ namespace _PROJECT.Components.Drawing
         
         // Client RPC
         [ServerRpc(RequireOwnership = false)]
-        public void RequestDrawOnTextureRPC(Vector2 textureCoord, Color drawColor, int brushSize, Vector3 angle)
+        public void RequestDrawOnTextureRPC(Vector2 textureCoord, Color drawColor, int brushSize, Vector3 direction)
         {
             // Clamps the client-supplied size to the canvas maximum, e.g. 250 becomes 100 with the
             // default maxBrushSize.
             if (_textureDrawing != null)
                 brushSize = Mathf.Clamp(brushSize, 0, Mathf.RoundToInt(_textureDrawing.maxBrushSize));
-            DrawOnTextureRPC(textureCoord, drawColor, brushSize, angle);
+            DrawOnTextureRPC(textureCoord, drawColor, brushSize, direction);
         }
 
         // Client init
@@ -61,11 +61,11 @@ namespace _PROJECT.Components.Drawing
         
         // Server RPC
         [ObserversRpc]
-        private void DrawOnTextureRPC(Vector2 textureCoord, Color drawColor, int brushSize, Vector3 angle)
+        private void DrawOnTextureRPC(Vector2 textureCoord, Color drawColor, int brushSize, Vector3 direction)
         {
             if (_textureDrawing == null) return;
             
-            _textureDrawing.DrawOnTexture(textureCoord, drawColor, brushSize, angle);
+            _textureDrawing.DrawOnTexture(textureCoord, drawColor, brushSize, direction);
         }
     }
 }

@@ -48,21 +48,21 @@ namespace _PROJECT.Components.Drawing
             _meshRenderer.material.mainTexture = _tempTexture;
         }
 
-        public void Draw(Vector2 textureCoord, Color color, int size, Vector3 angle)
+        public void Draw(Vector2 textureCoord, Color color, int size, Vector3 direction)
         {
             // Local strokes are not painted directly; they appear only when the server's
             // ObserversRpc returns.
-            networkDrawingManager.RequestDrawOnTextureRPC(textureCoord, color, size, angle);
+            networkDrawingManager.RequestDrawOnTextureRPC(textureCoord, color, size, direction);
         }
 
-        public void DrawOnTexture(Vector2 textureCoord, Color color, int size, Vector3 angle) {
+        public void DrawOnTexture(Vector2 textureCoord, Color color, int size, Vector3 direction) {
             size = Mathf.Clamp(size, 0, Mathf.RoundToInt(maxBrushSize));
             int x = Mathf.FloorToInt(textureCoord.x * _tempTexture.width);
             int y = Mathf.FloorToInt(textureCoord.y * _tempTexture.height);
 
             // Only the x and y of the spray direction set the splat rotation about the texture's
             // normal.
-            float rotAngle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg;
+            float rotAngle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             var rotation = Quaternion.AngleAxis(rotAngle, Vector3.forward);
             
             // Larger brushes get sparser dots: size 100 of 100 gives factor 0.1, radius 10, about
